@@ -1,0 +1,37 @@
+using System.Runtime.InteropServices;
+
+// The Windows structs that Module and the drivers use: only the fields that the code reads or sets.
+
+[StructLayout(LayoutKind.Sequential, Pack = 1)]
+public struct tWAVEFORMATEX
+{
+    public ushort wFormatTag;
+    public ushort nChannels;
+    public uint nSamplesPerSec;
+    public uint nAvgBytesPerSec;
+    public ushort nBlockAlign;
+    public ushort wBitsPerSample;
+    public ushort cbSize;
+}
+
+public struct wavehdr_tag
+{
+    unsafe public sbyte* lpData;
+    public uint dwBufferLength;
+}
+
+public struct HWAVEIN__
+{
+}
+
+public struct HWAVEOUT__
+{
+}
+
+public struct _SECURITY_ATTRIBUTES
+{
+}
+
+public struct tagWAVEINCAPSA
+{
+}
