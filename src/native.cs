@@ -12,6 +12,18 @@ public struct tWAVEFORMATEX
     public ushort nBlockAlign;
     public ushort wBitsPerSample;
     public ushort cbSize;
+
+    public void set_pcm(int channels, int samples_per_sec, int bits_per_sample)
+    {
+        this.wFormatTag = 1;
+        this.nChannels = (ushort)channels;
+        this.nSamplesPerSec = (uint)samples_per_sec;
+        this.wBitsPerSample = (ushort)bits_per_sample;
+        this.nBlockAlign = (ushort)(channels * bits_per_sample / 8);
+        this.nAvgBytesPerSec = (uint)(samples_per_sec * this.nBlockAlign);
+        this.cbSize = 0;
+        return;
+    }
 }
 
 public struct wavehdr_tag
