@@ -1,7 +1,8 @@
 using System;
 using bralalix;
 
-// Opens a playback device (the id given, or 0), pauses, restarts and closes it.
+// Opens a playback device (the id given, or 0), pauses, restarts and closes it; then opens and
+// closes a recording device on the same id.
 internal class Program
 {
     private static void Main(string[] args)
@@ -12,6 +13,9 @@ internal class Program
         player.pause();
         player.restart();
         Console.WriteLine("play destroy: " + player.destroy());
+        PCMRecordingDriver recorder = new PCMRecordingDriver();
+        Console.WriteLine("record create: " + recorder.create(device_id, 2, 44100, 16));
+        Console.WriteLine("record destroy: " + recorder.destroy());
         return;
     }
 }

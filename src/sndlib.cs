@@ -13,6 +13,17 @@ namespace bralalix
         unsafe private HWAVEIN__ **m_hwi;
 
         [return: MarshalAs(UnmanagedType.U1)]
+        unsafe public bool create(uint device_id, int channels, int samples_per_sec, int bits_per_sample)
+        {
+            bool result;
+            this.m_wfx = (tWAVEFORMATEX*)Module.@new((uint)sizeof(tWAVEFORMATEX));
+            this.m_wfx->set_pcm(channels, samples_per_sec, bits_per_sample);
+            this.m_hwi = (HWAVEIN__**)Module.@new((uint)sizeof(HWAVEIN__*));
+            result = Module.waveInOpen(this.m_hwi, device_id, this.m_wfx, 0u, 0u, 0u) == 0u;
+            return(result);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
         unsafe public override bool destroy()
         {
             bool result;
