@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 // The Windows structs that Module and the drivers use: only the fields that the code reads or sets.
 
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-public struct tWAVEFORMATEX
+internal struct tWAVEFORMATEX
 {
     public ushort wFormatTag;
     public ushort nChannels;
@@ -26,24 +26,24 @@ public struct tWAVEFORMATEX
     }
 }
 
-public struct wavehdr_tag
+internal struct wavehdr_tag
 {
     unsafe public sbyte* lpData;
     public uint dwBufferLength;
 }
 
-public struct HWAVEIN__
+internal struct HWAVEIN__
 {
 }
 
-public struct HWAVEOUT__
+internal struct HWAVEOUT__
 {
 }
 
-public struct _SECURITY_ATTRIBUTES
+internal struct _SECURITY_ATTRIBUTES
 {
 }
 
-public struct tagWAVEINCAPSA
+internal struct tagWAVEINCAPSA
 {
 }
