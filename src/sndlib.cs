@@ -33,8 +33,8 @@ namespace bralalix
                 return(result);
             }
             this.m_hwi = null;
-            Module.delete((void*)this.m_wfx);
-            Module.delete((void*)this.m_hwi);
+            Module.delete(this.m_wfx);
+            Module.delete(this.m_hwi);
             result = true;
             return(result);
         }
@@ -74,8 +74,8 @@ namespace bralalix
             bool result;
             if (Module.waveOutClose(*this.m_hwo) == 0u)
             {
-                Module.delete((void*)this.m_wfx);
-                Module.delete((void*)this.m_hwo);
+                Module.delete(this.m_wfx);
+                Module.delete(this.m_hwo);
                 mem_free();
                 result = true;
                 return(result);
