@@ -4,7 +4,7 @@ using System.Security;
 
 namespace bralalix
 {
-    public class PCMRecordingDriver : bralalix.SoundCaptureDriver
+    public class PCMRecordingDriver : SoundCaptureDriver
     {
         unsafe private tWAVEFORMATEX *m_wfx;
 
@@ -48,7 +48,7 @@ namespace bralalix
         private int m_buffer_samples;
     }
 
-    public partial class PCMPlayDriver : bralalix.SoundPlayDriver
+    public partial class PCMPlayDriver : SoundPlayDriver
     {
         unsafe private tWAVEFORMATEX *m_wfx;
 
